@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Runtime.Serialization.Json;
 using Interop.ERAddinLib;
-using WdkFileInfo;
+using static WdkFileInfo;
 using System.Web;
 
 

@@ -1,0 +1,29 @@
+namespace Interop.ERAddinLib
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    // Releases the connection point of _IERPageAddinEvents and every sink helper advised on it
+    internal sealed partial class _IERPageAddinEvents_EventProvider
+    {
+        void Finalize()
+        {
+            lock (this)
+            {
+                if (m_ConnectionPoint != null)
+                {
+                    Int32 cnt = m_aEventSinkHelpers.Count, index = 0;
+                    while (index < cnt)
+                    {
+                        _IERPageAddinEvents_SinkHelper tempSinkHelper = (_IERPageAddinEvents_SinkHelper)m_aEventSinkHelpers[index];
+                        m_ConnectionPoint.Unadvise(tempSinkHelper.m_dwCookie);
+                        index++;
+                    }
+                    Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
+                }
+            }
+        }
+    }
+}
