@@ -340,7 +340,7 @@ namespace ERPluginProxy
         private static bool IsInsideFolder(string folderPath, string filePath)
         {
             string basePath = Path.GetFullPath(folderPath + @"\");
-            if (!basePath.EndsWith(@"\"))
+            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 basePath += @"\";
             string fullPath = Path.GetFullPath(filePath).TrimEnd('\\');
             return fullPath.Length > basePath.Length && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
