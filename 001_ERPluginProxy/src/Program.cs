@@ -394,7 +394,9 @@ namespace ERPluginProxy
         {
             Stream inputstream = Console.OpenStandardInput();
             byte[] tempbuffer = new byte[count];
-            int len = inputstream.Read(tempbuffer, 0, count);
+            int len = 0, read;
+            while (len < count && (read = inputstream.Read(tempbuffer, len, count - len)) > 0)
+                len += read;
             return UTF8Encoding.UTF8.GetString(tempbuffer, 0, len);
         }
         public static void SendRpcResponse(string rpcName, bool success, string retVal, int tabId)

@@ -8,7 +8,7 @@ namespace ERPluginProxy.Tests
     public class PluginCallTests
     {
         [Fact]
-        public void MessageLoop_AnswersEachFrameForItsTab_AndEndsOnZeroLength()
+        public void MessageLoop_AnswersEachFrameForItsTab_EvenOneReadInParts_AndEndsOnZeroLength()
         {
             using (var proxy = new Proxy())
             {
@@ -20,7 +20,10 @@ namespace ERPluginProxy.Tests
                 Assert.False((bool)failing["type"]);
                 Assert.Equal(new IndexOutOfRangeException().Message, (string)failing["value"]);
 
-                Assert.Empty(proxy.Close());
+                JObject inParts = proxy.Call("SetCookieDomain", new { cookieDomain = ".example.com" }, 44, inTwoWrites: true);
+                Assert.True((bool)inParts["type"]);
+
+                Assert.Equal(new[] { "SetCookieDomain(.example.com)" }, proxy.Close());
             }
         }
 

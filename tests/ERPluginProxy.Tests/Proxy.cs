@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -43,12 +46,12 @@ namespace ERPluginProxy.Tests
             File.AppendAllText(Environment["SHELL_WINDOWS"], handle + "\t" + folder + (selected.Length > 0 ? "\t" + string.Join("\t", selected) : "") + "\n");
         }
 
-        public JObject Call(string rpcName, object rpcParams, int tabId = 1)
+        public JObject Call(string rpcName, object rpcParams, int tabId = 1, bool inTwoWrites = false)
         {
             if (process == null)
                 Start();
             var message = new JObject { { "rpc_name", rpcName }, { "rpc_params", JToken.FromObject(rpcParams) }, { "tabId", tabId } };
-            Send(Encoding.UTF8.GetBytes(message.ToString()));
+            Send(Encoding.UTF8.GetBytes(message.ToString()), inTwoWrites);
             Stream stdout = process.StandardOutput.BaseStream;
             int length = BitConverter.ToInt32(ReadExactly(stdout, 4), 0);
             JObject answer = JObject.Parse(Encoding.UTF8.GetString(ReadExactly(stdout, length)));
@@ -66,7 +69,8 @@ namespace ERPluginProxy.Tests
         {
             Send(new byte[0]);
             Assert.True(process.WaitForExit(20000), "ERPluginProxy did not end on a zero length");
-            return stderr.Result.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            // Mono's WinForms may write a line of its own there too
+            return stderr.Result.Split('\n').Where(line => Regex.IsMatch(line, @"^\w+\(.*\)$")).ToArray();
         }
 
         private void Start()
@@ -84,11 +88,17 @@ namespace ERPluginProxy.Tests
             stderr = process.StandardError.ReadToEndAsync();
         }
 
-        private void Send(byte[] payload)
+        // inTwoWrites: the first half of the message, a pause, then the rest, as a pipe may hand a larger message on
+        private void Send(byte[] payload, bool inTwoWrites = false)
         {
             Stream stdin = process.StandardInput.BaseStream;
             stdin.Write(BitConverter.GetBytes(payload.Length), 0, 4);
-            stdin.Write(payload, 0, payload.Length);
+            int first = inTwoWrites ? payload.Length / 2 : payload.Length;
+            stdin.Write(payload, 0, first);
+            stdin.Flush();
+            if (inTwoWrites)
+                Thread.Sleep(500);
+            stdin.Write(payload, first, payload.Length - first);
             stdin.Flush();
         }
 
