@@ -412,6 +412,9 @@ public class WdkFileInfo
                 catch (Exception ex)
                 {
                     RENRILIO.Webtop.DnDLogger.getLogger().error("Exception dropping to Explorer " + ex, ex);
+                    Variables.DropTargetPath = "NOTAVALIDWDKDROP";
+                    Variables.WindowHandle = "NOTAVALIDWDKDROP";
+                    Variables.ProcessType = "NOTAVALIDWDKDROP";
                 }
             }
             else

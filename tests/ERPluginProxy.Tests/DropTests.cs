@@ -21,7 +21,7 @@ namespace ERPluginProxy.Tests
         }
 
         [Fact]
-        public void LaunchDownload_OnAnExplorerFolder_HandsThePluginThatFolderOrTheSubfolderHoldingThePlaceholder()
+        public void LaunchDownload_OnAnExplorerFolder_HandsThePluginThatFolderOrTheSubfolderHoldingThePlaceholder_AndNoOldFolderOnceItIsGone()
         {
             using (var proxy = new Proxy())
             {
@@ -34,13 +34,15 @@ namespace ERPluginProxy.Tests
 
                 Assert.Equal("void", (string)proxy.Call("LaunchDownload", Download("top.bin"))["value"]);
                 Assert.Equal("void", (string)proxy.Call("LaunchDownload", Download("inner.bin"))["value"]);
+                Assert.False(File.Exists(atTop));
+                Assert.False(File.Exists(inSub));
+                Directory.Delete(docs, true);
+                Assert.Equal("Invalid drop target", (string)proxy.Call("LaunchDownload", Download("gone.bin"))["value"]);
                 Assert.Equal(new[]
                 {
                     "LaunchDownload(http://srv, fac, page, obj, http://srv/eRoom/dl/top.bin, " + docs + ")",
                     "LaunchDownload(http://srv, fac, page, obj, http://srv/eRoom/dl/inner.bin, " + Path.Combine(docs, "sub") + ")",
                 }, proxy.Close());
-                Assert.False(File.Exists(atTop));
-                Assert.False(File.Exists(inSub));
             }
         }
 
