@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -69,8 +68,8 @@ namespace ERPluginProxy.Tests
         {
             Send(new byte[0]);
             Assert.True(process.WaitForExit(20000), "ERPluginProxy did not end on a zero length");
-            // Mono's WinForms may write a line of its own there too
-            return stderr.Result.Split('\n').Where(line => Regex.IsMatch(line, @"^\w+\(.*\)$")).ToArray();
+            // Mono's WinForms sometimes writes this line of its own there too
+            return stderr.Result.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(line => line != "Could not set X locale modifiers").ToArray();
         }
 
         private void Start()
