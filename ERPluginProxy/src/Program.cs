@@ -681,10 +681,10 @@ namespace ERPluginProxy
                     AppendLog("Obtained length from browser: " + length.ToString());
                     if (length > 0 && length < 100000)
                     {
-                        string readOffset = ReadInputBuffer(length);
-                        AppendLog("Final message length: " + readOffset.Length.ToString());
-                        AppendLog("Message: " + readOffset);                       
-                        JObject jsonMsg = JObject.Parse(readOffset);
+                        string message = ReadInputBuffer(length);
+                        AppendLog("Final message length: " + message.Length.ToString());
+                        AppendLog("Message: " + message);                       
+                        JObject jsonMsg = JObject.Parse(message);
 
                         try
                         {
