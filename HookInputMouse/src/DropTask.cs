@@ -44,9 +44,9 @@ namespace HookInput.Mouse
         }
 
         readonly GetHandle GetHandle;
-        public MouseInput(GetHandle vc)
+        public MouseInput(GetHandle getHandle)
         {
-            this.GetHandle = vc;
+            this.GetHandle = getHandle;
         }
 
         public void setHook(bool on)
@@ -375,7 +375,7 @@ public class WdkFileInfo
                         if (File.Exists(desktopPath + "\\" + tempFile))
                         {
                             File.Delete(desktopPath + "\\" + tempFile);
-                            SHChangeNotify((int)0x08000000L, 0x1000, IntPtr.Zero, IntPtr.Zero);
+                            SHChangeNotify(0x08000000, 0x1000, IntPtr.Zero, IntPtr.Zero);
                             Variables.ProcessType = "DESKTOP";
                             Variables.DropTargetPath = createTempDropDir(Variables.ProcessType, handle);
                             Variables.WindowHandle = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -389,7 +389,7 @@ public class WdkFileInfo
                                 {
                                     File.Delete(dir + "\\" + tempFile);
                                     isExist = true;
-                                    SHChangeNotify((int)0x08000000L, 0x1000, IntPtr.Zero, IntPtr.Zero);
+                                    SHChangeNotify(0x08000000, 0x1000, IntPtr.Zero, IntPtr.Zero);
                                     Variables.ProcessType = "DESKTOP";
                                     Variables.DropTargetPath = createTempDropDir(Variables.ProcessType, handle);
                                     Variables.WindowHandle = dir;
@@ -495,7 +495,7 @@ public class WdkFileInfo
         if (processType.ToUpper().Equals("DESKTOP"))
         {
             RENRILIO.Webtop.DnDLogger.getLogger().info("handleDrop()_Drop target is Desktop");
-            string desktopPath = (handleId);
+            string desktopPath = handleId;
             DirectoryInfo directory = new DirectoryInfo(sourcePath);
             foreach (FileInfo file in directory.GetFiles())
             {
@@ -517,12 +517,12 @@ public class WdkFileInfo
                 RENRILIO.Webtop.DnDLogger.getLogger().info("handleDrop()_Copying file " + fileName + " to Desktop");
                 File.Copy(sourcePath + "\\" + file.Name, filePath);
             }
-            SHChangeNotify((int)0x08000000L, 0x1000, IntPtr.Zero, IntPtr.Zero);
+            SHChangeNotify(0x08000000, 0x1000, IntPtr.Zero, IntPtr.Zero);
         }
         else if (processType.ToUpper().Equals("EXPLORER"))
         {
             RENRILIO.Webtop.DnDLogger.getLogger().info("handleDrop()_Drop target is an Explorer");
-            string droptargetpath = (handleId);
+            string droptargetpath = handleId;
             if (droptargetpath != null && droptargetpath != ""){
                 RENRILIO.Webtop.DnDLogger.getLogger().info("handleDrop()_Drop target path" + droptargetpath);
                 DirectoryInfo directory = new DirectoryInfo(sourcePath);
